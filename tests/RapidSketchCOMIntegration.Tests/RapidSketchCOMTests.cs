@@ -64,7 +64,7 @@ namespace RapidSketchCOMIntegration.Tests {
                         Interlocked.Increment(ref closed);
                     }
                 } catch (InvalidOperationException) {
-                    // the forms changed meanwhile: next tick
+                    // the forms changed, or a box has no window yet: next tick
                 }
             }, null, 200, 200)) {
                 call();

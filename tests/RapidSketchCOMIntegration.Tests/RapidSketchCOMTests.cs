@@ -42,12 +42,15 @@ namespace RapidSketchCOMIntegration.Tests {
             return rs;
         }
 
-        static RapidSketchCOM Open(string data) {
-            Host host = new Host();
-            RapidSketchCOM rs = Create(data, host, () => { });
+        static RapidSketchCOM Open(string data, Host host, Action done) {
+            RapidSketchCOM rs = Create(data, host, done);
             Assert.True(rs.OpenRapidSketch());
             Assert.True(host.Called.WaitOne(60000));
             return rs;
+        }
+
+        static RapidSketchCOM Open(string data) {
+            return Open(data, new Host(), () => { });
         }
 
         static string Sample() {
@@ -82,10 +85,8 @@ namespace RapidSketchCOMIntegration.Tests {
         public void NewSketchReturnsTheProgramsDocumentAndCallsBack() {
             Host host = new Host();
             bool done = false;
-            RapidSketchCOM rs = Create(null, host, () => done = true);
+            RapidSketchCOM rs = Open(null, host, () => done = true);
 
-            Assert.True(rs.OpenRapidSketch());
-            Assert.True(host.Called.WaitOne(60000));
             Assert.True(done);
             Assert.Equal("TestCB", host.Index);
             Assert.Equal(1, rs.GetPageCount());

@@ -225,9 +225,8 @@ namespace RapidSketchCOMIntegration {
             RegistryKey key = Registry.CurrentUser.CreateSubKey(KeyName);
             string exeLoc = null;
             if (key != null) {
-                exeLoc = Registry.CurrentUser.
-                    OpenSubKey("Software\\Jalsalin, LLC\\RapidSketch\\", false).
-                    GetValue("Path", string.Empty).ToString();
+                exeLoc = key.GetValue("Path", string.Empty).ToString();
+                key.Close();
             }
 
             return exeLoc;
@@ -289,9 +288,12 @@ namespace RapidSketchCOMIntegration {
                 psi.RedirectStandardOutput = true;
                 psi.FileName = rapidSketchLocation;
                 psi.Arguments = "RSINTEGRATION \"" + integrationFileName + "\"";
-                Process p = System.Diagnostics.Process.Start(psi);
-                string xml = p.StandardOutput.ReadToEnd();
-                p.WaitForExit();
+                string xml;
+                using (Process p = System.Diagnostics.Process.Start(psi)) {
+                    xml = p.StandardOutput.ReadToEnd();
+                    p.WaitForExit();
+                }
+                File.Delete(integrationFileName);
                 SetDataFromIntegration(xml);
                 OnDone();
             } catch (Exception ex) {
@@ -354,8 +356,9 @@ namespace RapidSketchCOMIntegration {
             if (regKey != null) {
                 regKey.DeleteSubKey("Control", false);
 
-                regKey.OpenSubKey("InprocServer32", true);
-                regKey.DeleteSubKey("CodeBase", false);
+                RegistryKey inprocServer32 = regKey.OpenSubKey("InprocServer32", true);
+                inprocServer32.DeleteValue("CodeBase", false);
+                inprocServer32.Close();
                 regKey.Close();
             }
         }
@@ -399,7 +402,7 @@ namespace RapidSketchCOMIntegration {
         object _doneObject;
         public object DoneObject {
             get {
-                return _doneObject.ToString();
+                return _doneObject == null ? null : _doneObject.ToString();
             }
             set {
                 _doneObject = value;

@@ -196,9 +196,9 @@ namespace RapidSketchCOMIntegration.Tests {
 
         [Fact]
         public void MissingSketchProgramShowsTheErrorAndRaisesNoDone() {
-            // this process keeps the key it opened, so the path is put back here and not by the installer
             RegistryKey key = Registry.CurrentUser.CreateSubKey("Software\\Jalsalin, LLC\\RapidSketch\\");
             key.SetValue("Path", Path.Combine(Root, "missing", "RapidSketch.exe"));
+            key.Close();
             try {
                 Host host = new Host();
                 bool done = false;
@@ -210,7 +210,9 @@ namespace RapidSketchCOMIntegration.Tests {
                 Assert.False(done);
                 Assert.False(host.Called.WaitOne(0));
             } finally {
+                key = Registry.CurrentUser.CreateSubKey("Software\\Jalsalin, LLC\\RapidSketch\\");
                 key.SetValue("Path", SketchProgram);
+                key.Close();
             }
         }
     }

@@ -304,8 +304,8 @@ namespace RapidSketchCOMIntegration {
         System.Threading.Timer timer = null;
 
         private void LaunchRapidSketch(string rapidSketchLocation, string integrationFileName) {
-            timer = new System.Threading.Timer(StartRSThread, null, -1, -1);
-            timer.Change(0, -1);
+            timer = new System.Threading.Timer(StartRSThread, null, Timeout.Infinite, Timeout.Infinite);
+            timer.Change(0, Timeout.Infinite);
         }
 
         static string WriteRSIntegrationXmlFile(string ApplicationName) {

@@ -275,8 +275,7 @@ namespace RapidSketchCOMIntegration {
                 if (!File.Exists(rapidSketchLocation)) {
                     throw new Exception("File is missing '" + rapidSketchLocation + "'");
                 }
-                Assembly ass = Assembly.LoadFile(rapidSketchLocation);
-                return ass;
+                return Assembly.LoadFile(rapidSketchLocation);
             }
             return null;
         }

@@ -195,7 +195,7 @@ namespace RapidSketchCOMIntegration {
 
         public string IntegrationLocation {
             get {
-                return Assembly.GetExecutingAssembly().CodeBase.ToString() + System.Environment.NewLine + Assembly.GetAssembly(typeof(RapidSketch.Sketch)).CodeBase.ToString();
+                return Assembly.GetExecutingAssembly().CodeBase + System.Environment.NewLine + Assembly.GetAssembly(typeof(RapidSketch.Sketch)).CodeBase;
             }
         }
 
